@@ -594,9 +594,8 @@ namespace OneLineConfig.Business
                     useBusbarNum = _NextBusbar;
                 }
 
-                // The links are moved only when the number actually changes. Links that keep their
-                // number stay shifted until the finalize step puts them back from the recorded
-                // originals.
+                // The links follow a changed number and are recorded. When the number stays the
+                // same, its links are put back quietly without being recorded.
                 if (currentBusNum != useBusbarNum)
                 {
                     foreach (var item in busGroup)
@@ -615,6 +614,10 @@ namespace OneLineConfig.Business
                     // Passes the shifted form of the old number, because CreateOffsetsForBusbars
                     // has already shifted every link.
                     updates.AddRange(CorrectBusbarOffsets(currentBusNum + BUSBAR_OFFSET, useBusbarNum, busGroup.Key.PageName));
+                }
+                else
+                {
+                    CorrectBusbarOffsets(currentBusNum + BUSBAR_OFFSET, useBusbarNum, busGroup.Key.PageName);
                 }
             }
 

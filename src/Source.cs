@@ -1,4 +1,3 @@
-using OneLineConfig.Business.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
