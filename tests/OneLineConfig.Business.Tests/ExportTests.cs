@@ -98,11 +98,15 @@ namespace OneLineConfig.Business.Tests
         public void SaveConfiguration_IsFalseWithNoFolderOrNothingToWrite()
         {
             var project = new ProjectOneLine("Plant");
-            project.Add<Breaker>("CB", 1, "A", "BkrNum", "1", "Equip", "CB1", "SrcBusbarNum", "1", "DestBusbarNum", "2");
+            project.Add<Source>("SRC", 1, "A", "SrcNum", "1", "BusbarNum", "1", "Active", "G1");
+            project.Add<Breaker>("CB", 2, "A", "BkrNum", "1", "Equip", "CB1", "SrcBusbarNum", "1", "DestBusbarNum", "2");
             project.Validate();
+            var onlyErrors = new ProjectOneLine("Errors");
+            onlyErrors.Add<Breaker>("CB", 1, "A", "BkrNum", "1", "Equip", "CB1", "SrcBusbarNum", "8", "DestBusbarNum", "9");
+            onlyErrors.Validate();
 
             Assert.False(project.SaveConfiguration(null, Path.Combine(_folder, "missing"), null));
-            Assert.False(new ProjectOneLine("Empty").SaveConfiguration(null, _folder, null));
+            Assert.False(onlyErrors.SaveConfiguration(null, _folder, null));
             Assert.False(File.Exists(Path.Combine(_folder, "AdvOneLine.csv")));
         }
     }
