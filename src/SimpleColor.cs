@@ -154,9 +154,8 @@ namespace OneLineConfig.Business
         /// </returns>
         public override int GetHashCode()
         {
-            // Color.FromArgb throws ArgumentException when a component is outside 0-255, so
-            // hashing such a color throws.
-            return Color.FromArgb(AlphaComponent, RedComponent, GreenComponent, BlueComponent).GetHashCode();
+            // Combines the components Equals compares, so a component outside 0-255 hashes too.
+            return System.HashCode.Combine(AlphaComponent, RedComponent, GreenComponent, BlueComponent);
         }
     }
 }
