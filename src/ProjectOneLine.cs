@@ -1090,16 +1090,15 @@ namespace OneLineConfig.Business
                 if (matches.Count() == 1)
                 {
                     OriginalValues original = matches.First();
-                    // 1000001 must stay equal to BUSBAR_OFFSET, or links will not be restored.
-                    if (item.SourceBus1 == original.Value1 + 1000001)
+                    if (item.SourceBus1 == original.Value1 + BUSBAR_OFFSET)
                     {
                         item.SourceBus1 = original.Value1;
                     }
-                    if (item.SourceBus2 == original.Value2 + 1000001)
+                    if (item.SourceBus2 == original.Value2 + BUSBAR_OFFSET)
                     {
                         item.SourceBus2 = original.Value2;
                     }
-                    if (item.DestinationBus == original.Value3 + 1000001)
+                    if (item.DestinationBus == original.Value3 + BUSBAR_OFFSET)
                     {
                         item.DestinationBus = original.Value3;
                     }
@@ -1144,11 +1143,11 @@ namespace OneLineConfig.Business
                 if (matches.Count() == 1)
                 {
                     OriginalValues original = matches.First();
-                    if (item.SourceBus == original.Value1 + 1000001)
+                    if (item.SourceBus == original.Value1 + BUSBAR_OFFSET)
                     {
                         item.SourceBus = original.Value1;
                     }
-                    if (item.DestinationBus == original.Value2 + 1000001)
+                    if (item.DestinationBus == original.Value2 + BUSBAR_OFFSET)
                     {
                         item.DestinationBus = original.Value2;
                     }
@@ -1181,7 +1180,7 @@ namespace OneLineConfig.Business
                 if (matches.Count() == 1)
                 {
                     OriginalValues original = matches.First();
-                    if (item.MonitoredBus == original.Value1 + 1000001)
+                    if (item.MonitoredBus == original.Value1 + BUSBAR_OFFSET)
                     {
                         item.MonitoredBus = original.Value1;
                     }
@@ -1214,7 +1213,7 @@ namespace OneLineConfig.Business
                 if (matches.Count() == 1)
                 {
                     OriginalValues original = matches.First();
-                    if (item.BusbarNum == original.Value1 + 1000001)
+                    if (item.BusbarNum == original.Value1 + BUSBAR_OFFSET)
                     {
                         item.BusbarNum = original.Value1;
                     }
@@ -1260,11 +1259,11 @@ namespace OneLineConfig.Business
                 if (matches.Count() == 1)
                 {
                     OriginalValues original = matches.First();
-                    if (item.SourceBus == original.Value1 + 1000001)
+                    if (item.SourceBus == original.Value1 + BUSBAR_OFFSET)
                     {
                         item.SourceBus = original.Value1;
                     }
-                    if (item.DestinationBus == original.Value2 + 1000001)
+                    if (item.DestinationBus == original.Value2 + BUSBAR_OFFSET)
                     {
                         item.DestinationBus = original.Value2;
                     }
@@ -1292,11 +1291,11 @@ namespace OneLineConfig.Business
                 if (matches.Count() == 1)
                 {
                     OriginalValues original = matches.First();
-                    if (item.SourceNum1 == original.Value1 + 1000001)
+                    if (item.SourceNum1 == original.Value1 + SOURCE_OFFSET)
                     {
                         item.SourceNum1 = original.Value1;
                     }
-                    if (item.SourceNum2 == original.Value2 + 1000001)
+                    if (item.SourceNum2 == original.Value2 + SOURCE_OFFSET)
                     {
                         item.SourceNum2 = original.Value2;
                     }
