@@ -55,12 +55,12 @@ namespace OneLineConfig.Business
         /// One entry per item, keyed by page and AN number, holding its busbar links from before
         /// the shift. The finalize steps use these to put back links that were never renumbered.
         /// </summary>
-        private readonly List<OriginalValues> _orignalBusbarValues = new List<OriginalValues>();
+        private readonly List<OriginalValues> _originalBusbarValues = new List<OriginalValues>();
         /// <summary>
         /// The pre-shift SourceNum1 and SourceNum2 of each transformer, keyed by page and AN
         /// number.
         /// </summary>
-        private readonly List<OriginalValues> _orignalSourceValues = new List<OriginalValues>();
+        private readonly List<OriginalValues> _originalSourceValues = new List<OriginalValues>();
 
         public ProjectOneLine(string name)
         {
@@ -309,7 +309,7 @@ namespace OneLineConfig.Business
             if (resetNumbering)
             {
                 _NextBusbar = 0;
-                _orignalBusbarValues.Clear();
+                _originalBusbarValues.Clear();
 
                 CreateOffsetsForBusbars();
 
@@ -332,7 +332,7 @@ namespace OneLineConfig.Business
             var updates = new List<UpdatedGenie>();
 
             _NextSource = 0;
-            _orignalSourceValues.Clear();
+            _originalSourceValues.Clear();
 
             CreateOffsetsForSourceIDs();
 
@@ -454,20 +454,20 @@ namespace OneLineConfig.Business
             var allGenies = GetGenies();
             foreach (var genieType in allGenies.Select(x => x.TypeOfGenie).Distinct())
             {
-                var makeType = CreateTypeHierarchy(genieType, null);
-                var typeFilter = makeType.Queries.First();
+                var typeHierarchy = CreateTypeHierarchy(genieType, null);
+                var typeFilter = typeHierarchy.Queries.First();
 
-                var typesOnPage = allGenies.Where(typeFilter)
+                var pagesWithType = allGenies.Where(typeFilter)
                                             .Select(x => x.PageName)
                                             .Distinct();
 
-                foreach (var pageName in typesOnPage)
+                foreach (var pageName in pagesWithType)
                 {
                     var pageHierarchy = CreatePageHierarchy(pageName, typeFilter);
 
-                    makeType.Children.Add(pageHierarchy);
+                    typeHierarchy.Children.Add(pageHierarchy);
                 }
-                projectHierarchy.Children.Add(makeType);
+                projectHierarchy.Children.Add(typeHierarchy);
             }
 
             return projectHierarchy;
@@ -881,7 +881,7 @@ namespace OneLineConfig.Business
         {
             foreach (var item in Sources)
             {
-                _orignalBusbarValues.Add(new OriginalValues()
+                _originalBusbarValues.Add(new OriginalValues()
                 {
                     PageName = item.PageName,
                     ANNum = item.AN_Number,
@@ -892,7 +892,7 @@ namespace OneLineConfig.Business
 
             foreach (var item in Breakers)
             {
-                _orignalBusbarValues.Add(new OriginalValues()
+                _originalBusbarValues.Add(new OriginalValues()
                 {
                     PageName = item.PageName,
                     ANNum = item.AN_Number,
@@ -905,7 +905,7 @@ namespace OneLineConfig.Business
 
             foreach (var item in ATSs)
             {
-                _orignalBusbarValues.Add(new OriginalValues()
+                _originalBusbarValues.Add(new OriginalValues()
                 {
                     PageName = item.PageName,
                     ANNum = item.AN_Number,
@@ -920,7 +920,7 @@ namespace OneLineConfig.Business
 
             foreach (var item in Meters)
             {
-                _orignalBusbarValues.Add(new OriginalValues()
+                _originalBusbarValues.Add(new OriginalValues()
                 {
                     PageName = item.PageName,
                     ANNum = item.AN_Number,
@@ -931,7 +931,7 @@ namespace OneLineConfig.Business
 
             foreach (var item in Transformers)
             {
-                _orignalBusbarValues.Add(new OriginalValues()
+                _originalBusbarValues.Add(new OriginalValues()
                 {
                     PageName = item.PageName,
                     ANNum = item.AN_Number,
@@ -952,7 +952,7 @@ namespace OneLineConfig.Business
         {
             foreach (var item in Transformers)
             {
-                _orignalSourceValues.Add(new OriginalValues()
+                _originalSourceValues.Add(new OriginalValues()
                 {
                     PageName = item.PageName,
                     ANNum = item.AN_Number,
@@ -1086,7 +1086,7 @@ namespace OneLineConfig.Business
             // recorded entry.
             foreach (var item in ATSs)
             {
-                IEnumerable<OriginalValues> matches = _orignalBusbarValues.Where(x => x.PageName.Equals(item.PageName) && x.ANNum == item.AN_Number);
+                IEnumerable<OriginalValues> matches = _originalBusbarValues.Where(x => x.PageName.Equals(item.PageName) && x.ANNum == item.AN_Number);
                 if (matches.Count() == 1)
                 {
                     OriginalValues original = matches.First();
@@ -1139,7 +1139,7 @@ namespace OneLineConfig.Business
 
             foreach (var item in Breakers)
             {
-                IEnumerable<OriginalValues> matches = _orignalBusbarValues.Where(x => x.PageName.Equals(item.PageName) && x.ANNum == item.AN_Number);
+                IEnumerable<OriginalValues> matches = _originalBusbarValues.Where(x => x.PageName.Equals(item.PageName) && x.ANNum == item.AN_Number);
                 if (matches.Count() == 1)
                 {
                     OriginalValues original = matches.First();
@@ -1176,7 +1176,7 @@ namespace OneLineConfig.Business
 
             foreach (var item in Meters)
             {
-                IEnumerable<OriginalValues> matches = _orignalBusbarValues.Where(x => x.PageName.Equals(item.PageName) && x.ANNum == item.AN_Number);
+                IEnumerable<OriginalValues> matches = _originalBusbarValues.Where(x => x.PageName.Equals(item.PageName) && x.ANNum == item.AN_Number);
                 if (matches.Count() == 1)
                 {
                     OriginalValues original = matches.First();
@@ -1209,7 +1209,7 @@ namespace OneLineConfig.Business
 
             foreach (var item in Sources)
             {
-                IEnumerable<OriginalValues> matches = _orignalBusbarValues.Where(x => x.PageName.Equals(item.PageName) && x.ANNum == item.AN_Number);
+                IEnumerable<OriginalValues> matches = _originalBusbarValues.Where(x => x.PageName.Equals(item.PageName) && x.ANNum == item.AN_Number);
                 if (matches.Count() == 1)
                 {
                     OriginalValues original = matches.First();
@@ -1255,7 +1255,7 @@ namespace OneLineConfig.Business
 
             foreach (var item in Transformers)
             {
-                IEnumerable<OriginalValues> matches = _orignalBusbarValues.Where(x => x.PageName.Equals(item.PageName) && x.ANNum == item.AN_Number);
+                IEnumerable<OriginalValues> matches = _originalBusbarValues.Where(x => x.PageName.Equals(item.PageName) && x.ANNum == item.AN_Number);
                 if (matches.Count() == 1)
                 {
                     OriginalValues original = matches.First();
@@ -1287,7 +1287,7 @@ namespace OneLineConfig.Business
 
             foreach (var item in Transformers)
             {
-                IEnumerable<OriginalValues> matches = _orignalSourceValues.Where(x => x.PageName.Equals(item.PageName) && x.ANNum == item.AN_Number);
+                IEnumerable<OriginalValues> matches = _originalSourceValues.Where(x => x.PageName.Equals(item.PageName) && x.ANNum == item.AN_Number);
                 if (matches.Count() == 1)
                 {
                     OriginalValues original = matches.First();
