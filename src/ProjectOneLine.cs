@@ -367,9 +367,9 @@ namespace OneLineConfig.Business
         /// including null, returns every item unfiltered. The filters are applied one after
         /// another, so an item must pass all of them.
         /// </summary>
-        public System.Collections.Generic.IEnumerable<ABasicProperties> GetGeniesBy(object queries)
+        public IEnumerable<ABasicProperties> GetGeniesBy(object queries)
         {
-            System.Collections.Generic.List<Func<ABasicProperties, bool>> filters = queries as List<Func<ABasicProperties, bool>>;
+            List<Func<ABasicProperties, bool>> filters = queries as List<Func<ABasicProperties, bool>>;
 
             ABasicProperties[] result = GetGenies().ToArray();
 
@@ -557,7 +557,7 @@ namespace OneLineConfig.Business
         {
             var updates = new List<UpdatedGenie>();
 
-            System.Collections.Generic.Dictionary<string, int> numberPerActiveString = new Dictionary<string, int>();
+            Dictionary<string, int> numberPerActiveString = new Dictionary<string, int>();
             var busbarsToNumber = Busbars
                                     .Where(x => x.BusbarNum >= 0)
                                     .GroupBy(x => new { PageName = x.PageName, BusbarNum = x.BusbarNum })
@@ -1436,7 +1436,6 @@ namespace OneLineConfig.Business
 
             var invalidRecs = Breakers.GroupBy(x => x.BreakerNum)
                                         .Where(g => g.Count() > 1)
-                                        .Select(g => g)
                                         .ToArray();
 
             foreach (var breakerGroup in invalidRecs)
@@ -1505,7 +1504,6 @@ namespace OneLineConfig.Business
 
             var invalidRecs = Meters.GroupBy(x => x.MeterNum)
                                         .Where(g => g.Count() > 1)
-                                        .Select(g => g)
                                         .ToArray();
 
             foreach (var meterGroup in invalidRecs)
@@ -1612,7 +1610,6 @@ namespace OneLineConfig.Business
 
             var invalidRecs = Sources.GroupBy(x => x.SourceNum)
                                         .Where(g => g.Count() > 1)
-                                        .Select(g => g)
                                         .ToArray();
 
             foreach (var groupSource in invalidRecs)
