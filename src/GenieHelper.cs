@@ -165,24 +165,24 @@ namespace OneLineConfig.Business
                     switch (value.ToUpperInvariant())
                     {
                         case "ID":
-                            return (Transformer breakerObject) =>
+                            return (Transformer transformerObject) =>
                             {
-                                return breakerObject.SourceNum1.ToString();
+                                return transformerObject.SourceNum1.ToString();
                             };
                         case "ID2":
-                            return (Transformer breakerObject) =>
+                            return (Transformer transformerObject) =>
                             {
-                                return breakerObject.SourceNum2.ToString();
+                                return transformerObject.SourceNum2.ToString();
                             };
                         case "NODE1":
-                            return (Transformer breakerObject) =>
+                            return (Transformer transformerObject) =>
                             {
-                                return breakerObject.SourceBus.ToString();
+                                return transformerObject.SourceBus.ToString();
                             };
                         case "NODE2":
-                            return (Transformer breakerObject) =>
+                            return (Transformer transformerObject) =>
                             {
-                                return breakerObject.DestinationBus.ToString();
+                                return transformerObject.DestinationBus.ToString();
                             };
                         default:
                             break;
@@ -205,14 +205,14 @@ namespace OneLineConfig.Business
                     switch (value.ToUpperInvariant())
                     {
                         case "ID":
-                            return (Busbar breakerObject) =>
+                            return (Busbar busbarObject) =>
                             {
-                                return breakerObject.BusbarNum.ToString();
+                                return busbarObject.BusbarNum.ToString();
                             };
                         case "ACTIVE":
-                            return (Busbar breakerObject) =>
+                            return (Busbar busbarObject) =>
                             {
-                                return breakerObject.Active;
+                                return busbarObject.Active;
                             };
                         default:
                             break;
@@ -236,24 +236,24 @@ namespace OneLineConfig.Business
                     switch (value.ToUpperInvariant())
                     {
                         case "ID":
-                            return (Meter breakerObject) =>
+                            return (Meter meterObject) =>
                             {
-                                return breakerObject.MeterNum.ToString();
+                                return meterObject.MeterNum.ToString();
                             };
                         case "EQUIP":
-                            return (Meter breakerObject) =>
+                            return (Meter meterObject) =>
                             {
-                                return breakerObject.Equipment;
+                                return meterObject.Equipment;
                             };
                         case "ACTIVE":
-                            return (Meter breakerObject) =>
+                            return (Meter meterObject) =>
                             {
-                                return breakerObject.Active;
+                                return meterObject.Active;
                             };
                         case "NODE1":
-                            return (Meter breakerObject) =>
+                            return (Meter meterObject) =>
                             {
-                                return breakerObject.MonitoredBus.ToString();
+                                return meterObject.MonitoredBus.ToString();
                             };
                         default:
                             break;
@@ -276,19 +276,19 @@ namespace OneLineConfig.Business
                     switch (value.ToUpperInvariant())
                     {
                         case "ID":
-                            return (Source breakerObject) =>
+                            return (Source sourceObject) =>
                             {
-                                return breakerObject.SourceNum.ToString();
+                                return sourceObject.SourceNum.ToString();
                             };
                         case "ACTIVE":
-                            return (Source breakerObject) =>
+                            return (Source sourceObject) =>
                             {
-                                return breakerObject.Active;
+                                return sourceObject.Active;
                             };
                         case "NODE1":
-                            return (Source breakerObject) =>
+                            return (Source sourceObject) =>
                             {
-                                return breakerObject.BusbarNum.ToString();
+                                return sourceObject.BusbarNum.ToString();
                             };
                         default:
                             break;
