@@ -225,7 +225,7 @@ namespace OneLineConfig.Business
         {
           List<OneLineObjectCreator<Meter>> oLCreators = new List<OneLineObjectCreator<Meter>>();
 
-          OneLineObjectCreator<Meter> breakerCreator = new OneLineObjectCreator<Meter>()
+          OneLineObjectCreator<Meter> meterCreator = new OneLineObjectCreator<Meter>()
           {
             TypeOfGenieToExport = GenieType.Meter,
             GetActive = new StringGenerator<Meter>((x) => x.Active),
@@ -233,7 +233,7 @@ namespace OneLineConfig.Business
             GetID = new StringGenerator<Meter>((x) => x.MeterNum.ToString())
           };
 
-          oLCreators.Add(breakerCreator);
+          oLCreators.Add(meterCreator);
 
           // A Meter row is produced only when Active is non-empty. A meter whose Active is empty
           // raises NoLineActive through the validators and gets no row from these creators.
@@ -294,7 +294,7 @@ namespace OneLineConfig.Business
         {
           List<OneLineObjectCreator<Source>> oLCreators = new List<OneLineObjectCreator<Source>>();
 
-          OneLineObjectCreator<Source> circuitCreator = new OneLineObjectCreator<Source>()
+          OneLineObjectCreator<Source> sourceCreator = new OneLineObjectCreator<Source>()
           {
             TypeOfGenieToExport = GenieType.Source,
             GetActive = new StringGenerator<Source>((x) => x.Active),
@@ -302,7 +302,7 @@ namespace OneLineConfig.Business
             GetID = new StringGenerator<Source>((x) => x.SourceNum.ToString())
           };
 
-          oLCreators.Add(circuitCreator);
+          oLCreators.Add(sourceCreator);
 
           // A Source row is produced only when Active is non-empty, which mirrors the NoLineActive
           // validator.
@@ -632,8 +632,8 @@ namespace OneLineConfig.Business
         return false;
       }
 
-      // Construction happens only after every check has passed. The registration on line 596 comes
-      // last, so a call that returns false never leaves an entry behind.
+      // Construction happens only after every check has passed. The registration comes last, so a
+      // call that returns false never leaves an entry behind.
       ATS genie = new ATS(genieInfo.ID, genieInfo.ID2, genieInfo.Node1, genieInfo.Node2, genieInfo.Node3, defaultState, active1, active2, commentGenerator);
 
       // The default lists are shared objects. They are read here, and a genie that modified what
@@ -1074,7 +1074,7 @@ namespace OneLineConfig.Business
         return false;
       }
 
-      Source genie = new Source(genieInfo .ID, genieInfo.Node1, genieInfo.Active, defaultState, active, commentGenerator);
+      Source genie = new Source(genieInfo.ID, genieInfo.Node1, genieInfo.Active, defaultState, active, commentGenerator);
 
       errorConditions.ForEach((x) => genie.SetErrorCondition(x));
       warningConditions.ForEach((x) => genie.SetWarningCondition(x));
