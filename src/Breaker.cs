@@ -120,9 +120,7 @@ namespace OneLineConfig.Business
 
         public override ABasicProperties Clone()
         {
-            var x = new Breaker(this);
-
-            return x;
+            return new Breaker(this);
         }
 
         #endregion CTORs

@@ -99,9 +99,7 @@ namespace OneLineConfig.Business
 
         public override ABasicProperties Clone()
         {
-            var x = new Meter(this);
-
-            return x;
+            return new Meter(this);
         }
 
         #endregion CTORs

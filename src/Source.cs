@@ -87,9 +87,7 @@ namespace OneLineConfig.Business
 
         public override ABasicProperties Clone()
         {
-            var x = new Source(this);
-
-            return x;
+            return new Source(this);
         }
 
         #endregion CTORs
