@@ -111,7 +111,7 @@ namespace OneLineConfig.Business
       // Null becomes empty before trimming.
       if (string.IsNullOrEmpty(value)) { value = string.Empty; }
       value = value.Trim();
-      int tester;
+      int parsed;
       if (name == SourceNumber1Key)
       {        
         SourceNum1String = value;
@@ -119,9 +119,9 @@ namespace OneLineConfig.Business
         // unchanged, -1 on a fresh object.
         if (string.IsNullOrEmpty(value))
           return true;
-        if (int.TryParse(value, out tester))
+        if (int.TryParse(value, out parsed))
         {
-          SourceNum1 = tester;
+          SourceNum1 = parsed;
           return true;
         }
         else
@@ -137,9 +137,9 @@ namespace OneLineConfig.Business
         SourceNum2String = value;
         if (string.IsNullOrEmpty(value))
           return true;
-        if (int.TryParse(value, out tester))
+        if (int.TryParse(value, out parsed))
         {
-          SourceNum2 = tester;
+          SourceNum2 = parsed;
           return true;
         }
         else
@@ -152,9 +152,9 @@ namespace OneLineConfig.Business
       {        
         SourceBusString = value;
         // Busbar ends are required: an empty value fails TryParse, sets -1 and returns false.
-        if (int.TryParse(value, out tester))
+        if (int.TryParse(value, out parsed))
         {
-          SourceBus = tester;
+          SourceBus = parsed;
           return true;
         }
         else
@@ -166,9 +166,9 @@ namespace OneLineConfig.Business
       else if (name == DestinationBusbarNumberKey)
       {        
         DestinationBusString = value;
-        if (int.TryParse(value, out tester))
+        if (int.TryParse(value, out parsed))
         {
-          DestinationBus = tester;
+          DestinationBus = parsed;
           return true;
         }
         else
