@@ -53,11 +53,11 @@ namespace OneLineConfig.Business
             // returns false instead of writing.
             if (!string.IsNullOrEmpty(projectPath))
             {
-                DirectoryInfo fi = new DirectoryInfo(projectPath);
+                DirectoryInfo directory = new DirectoryInfo(projectPath);
 
-                if (fi.Exists)
+                if (directory.Exists)
                 {
-                    di = fi;
+                    di = directory;
                 }
             }
         }
@@ -123,7 +123,7 @@ namespace OneLineConfig.Business
                     writer.WriteLine("// Source Color Map");
                 
                     //check to see if the converted colors are used
-                    for (short colorID = 1; colorID <= 255; colorID ++)
+                    for (short colorID = 1; colorID <= ColorPaletteMap.MaxColors; colorID ++)
                     {
                         var mappedColor = _colorMap.GetMappedColorID(colorID);
                         if (mappedColor > 0)
