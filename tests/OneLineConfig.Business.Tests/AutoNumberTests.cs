@@ -5,7 +5,7 @@ using Xunit;
 namespace OneLineConfig.Business.Tests
 {
     /// <summary>
-    /// Jobs 4 and 5: auto-numbering that keeps good numbers, and auto-numbering from scratch.
+    /// Auto-numbering that keeps good numbers, and auto-numbering from scratch.
     /// </summary>
     public class AutoNumberTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 namespace OneLineConfig.Business.Tests
 {
     /// <summary>
-    /// Job 6: hierarchies, queries and the redesign hint.
+    /// Hierarchies, queries and the redesign hint.
     /// </summary>
     public class BrowseTests
     {

@@ -4,7 +4,7 @@ using Xunit;
 namespace OneLineConfig.Business.Tests
 {
     /// <summary>
-    /// Job 2: AddGenie and SetProperty.
+    /// AddGenie and SetProperty.
     /// </summary>
     public class CollectTests
     {

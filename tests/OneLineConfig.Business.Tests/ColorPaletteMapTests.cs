@@ -6,7 +6,7 @@ using Xunit;
 namespace OneLineConfig.Business.Tests
 {
     /// <summary>
-    /// Job 8: the colour palette and its map.
+    /// The colour palette and its map.
     /// </summary>
     public class ColorPaletteMapTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace OneLineConfig.Business.Tests
 {
     /// <summary>
-    /// Job 7: SaveConfiguration writes AdvOneLine.csv.
+    /// SaveConfiguration writes AdvOneLine.csv.
     /// </summary>
     public class ExportTests : IDisposable
     {

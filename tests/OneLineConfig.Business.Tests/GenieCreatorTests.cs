@@ -6,7 +6,7 @@ using Xunit;
 namespace OneLineConfig.Business.Tests
 {
     /// <summary>
-    /// Job 1: defining kinds, looking them up and creating their instances.
+    /// Defining kinds, looking them up and creating their instances.
     /// </summary>
     public class GenieCreatorTests
     {

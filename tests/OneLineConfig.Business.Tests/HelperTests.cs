@@ -6,7 +6,7 @@ using Xunit;
 namespace OneLineConfig.Business.Tests
 {
     /// <summary>
-    /// Job 10: the helpers a caller builds its own kinds with.
+    /// The helpers a caller builds its own kinds with.
     /// </summary>
     public class HelperTests
     {

@@ -6,7 +6,7 @@ using Xunit;
 namespace OneLineConfig.Business.Tests
 {
     /// <summary>
-    /// Job 9: what each kind shows, what it writes back, its clone and its comment.
+    /// What each kind shows, what it writes back, its clone and its comment.
     /// </summary>
     public class ItemViewTests
     {

@@ -4,7 +4,7 @@ using Xunit;
 namespace OneLineConfig.Business.Tests
 {
     /// <summary>
-    /// Job 3: each item's validators, then the checks across items.
+    /// Each item's validators, then the checks across items.
     /// </summary>
     public class ValidateTests
     {
